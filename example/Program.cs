@@ -35,7 +35,7 @@ string line;
 while ((line = Console.ReadLine()) != null)
 {
     // "ctrl+K": the parts before the last are held, the last is released.
-    List<string> parts = line.Trim().ToLowerInvariant().Split('+').ToList();
+    string[] parts = line.Trim().Split('+');
     InputKey[] held = parts.SkipLast(1).Select(part => Enum.Parse<InputKey>("left" + part, true)).ToArray();
     GameHost.Tick(subModule, held, new[] { Enum.Parse<InputKey>(parts.Last(), true) });
 
