@@ -24,7 +24,7 @@ for (int index = 0; index < 6; index++)
 {
     hero.SetAttributeValue((CharacterAttributesEnum)index, 2 + index % 3);
 }
-for (int index = 0; index < 3; index++)
+for (int index = 0; index < skills.Count; index++)
 {
     hero.HeroDeveloper.ChangeSkillLevel(skills[index], 30 + 20 * index, false);
     hero.HeroDeveloper.AddFocus(skills[index], index + 1, false);

@@ -34,7 +34,7 @@ namespace CharacterTrainer.Tests
             {
                 hero.SetAttributeValue((CharacterAttributesEnum)index, index + 1);
             }
-            for (int index = 0; index < 2; index++)
+            for (int index = 0; index < Game.Current.SkillList.Count; index++)
             {
                 hero.HeroDeveloper.ChangeSkillLevel(Game.Current.SkillList[index], 50 - 20 * index, false);
                 hero.HeroDeveloper.AddFocus(Game.Current.SkillList[index], 2 - index, false);
